@@ -1,0 +1,32 @@
+using Godot;
+
+[GlobalClass]
+public partial class scr_inventory_item : Resource
+{
+	private int _price;
+
+	[Export]
+	public string Name {get; set;}
+	[Export]
+	public Texture2D Texture {get; set;}
+	public Category Category {get; set;}
+	[Export]
+	public int Price 
+	{ 
+    get => _price;
+    set 
+    {
+        var newValue = Mathf.Clamp(value, 0, int.MaxValue);
+        _price = newValue;
+    }
+}
+
+	public scr_inventory_item()
+	{
+		Name = "";
+		Texture = null;
+	}
+
+	public virtual void UseItem(scr_player_overworld playerOverworld){}
+
+}

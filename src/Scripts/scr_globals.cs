@@ -72,6 +72,8 @@ public partial class scr_globals : Node {
         escMenuSceneInstance = ResourceLoader.Load<PackedScene>("res://Scenes/Menu/sce_esc_menu.tscn").Instantiate();
 
         tutorialLevel = ResourceLoader.Load<PackedScene>("res://Scenes/World/LevelRooms/sce_level_tutorial.tscn");
+        playerScene = ResourceLoader.Load<PackedScene>("res://Scenes/Player/sce_player_overworld.tscn");
+        enemyScene = ResourceLoader.Load<PackedScene>("res://Scenes/Enemy/sce_enemy.tscn");
 
         selectableLevelId = 1;
     }

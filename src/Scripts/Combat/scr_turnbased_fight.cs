@@ -393,7 +393,7 @@ public partial class scr_turnbased_fight : Node2D
         tween.TweenInterval(1);
         tween.TweenCallback(Callable.From(() =>
         {
-            string abilityCastResult = enemyAbility.Cast(enemy, new Godot.Collections.Array<scr_entity> { player });
+            string abilityCastResult = enemyAbility.Cast(enemy, new Godot.Collections.Array<scr_entity> { player }, new Godot.Collections.Array<scr_ability> { enemyAbility }, 0);
             scr_ability_effect_label effect = new scr_ability_effect_label();
             effect.Text = abilityCastResult;
             effect.fight = this;

@@ -2,6 +2,7 @@ using Godot;
 
 public enum Category
 {
+    None,
     Consumable,
     Armor,
     Weapon

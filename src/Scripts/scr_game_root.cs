@@ -1,0 +1,68 @@
+using Godot;
+
+// The main scene: shows one screen at a time under it.
+public partial class scr_game_root : Node
+{
+	public override void _Ready()
+	{
+		scr_globals.rootNode = this;
+		NewPlayer();
+		scr_globals.levelSelectSceneInstance = scr_globals.levelSelectScene.Instantiate();
+		ShowMainMenu();
+	}
+
+	public override void _Process(double delta)
+	{
+		if (scr_globals.gameOver)
+		{
+			scr_globals.gameOver = false;
+			ShowScreen(scr_globals.gameOverSceneInstance);
+			NewPlayer();
+		}
+		else if (scr_globals.gameWon)
+		{
+			scr_globals.gameWon = false;
+			ShowScreen(scr_globals.gameWonSceneInstance);
+			NewPlayer();
+		}
+	}
+
+	public void ShowMainMenu()
+	{
+		ShowScreen(scr_globals.mainMenuSceneInstance);
+	}
+
+	public void ShowLevelSelect()
+	{
+		ShowScreen(scr_globals.levelSelectSceneInstance);
+	}
+
+	public void ShowOptionsMenu()
+	{
+		ShowScreen(scr_globals.optionsMenuSceneInstance);
+	}
+
+	public void StartLevel(PackedScene levelScene)
+	{
+		scr_globals.playerSceneInstance.GetParent()?.RemoveChild(scr_globals.playerSceneInstance);
+		scr_level level = new scr_level();
+		level.Name = "SceLevel";
+		level.level = levelScene;
+		ShowScreen(level);
+	}
+
+	private void ShowScreen(Node screen)
+	{
+		foreach (Node child in GetChildren())
+		{
+			RemoveChild(child);
+		}
+		AddChild(screen);
+	}
+
+	private void NewPlayer()
+	{
+		scr_globals.playerSceneInstance = scr_globals.playerScene.Instantiate<CharacterBody2D>();
+		scr_globals.playerSceneInstance.Name = "playerBody";
+	}
+}

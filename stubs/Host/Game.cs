@@ -2,6 +2,7 @@
 // frames, from typed commands (press, click, drag, slide, emit, wait, show, quit) or from tests.
 using System;
 using System.Globalization;
+
 using System.Text;
 using Godot;
 
@@ -20,11 +21,21 @@ namespace Host
 		{
 			Scenes.Register();
 			var game = new Game(new SceneTree());
-			if (started) typeof(scr_globals).TypeInitializer.Invoke(null, null);
+			if (started) RunStaticConstructor(typeof(scr_globals));
 			started = true;
 			game.Tree.Root.AddChild(ResourceLoader.Load<PackedScene>(Scenes.GameRoot).Instantiate());
 			game.Tree.RunFrame();
 			return game;
+		}
+
+		// A new run of the program would run it anew; reflection won't run a static constructor twice.
+		private static void RunStaticConstructor(Type type)
+		{
+			var method = new System.Reflection.Emit.DynamicMethod("rerun", null, Type.EmptyTypes, type.Module, true);
+			var il = method.GetILGenerator();
+			il.Emit(System.Reflection.Emit.OpCodes.Call, type.TypeInitializer);
+			il.Emit(System.Reflection.Emit.OpCodes.Ret);
+			((Action)method.CreateDelegate(typeof(Action)))();
 		}
 
 		public Node Node(string path) => Tree.Root.GetNodeOrNull(path);

@@ -37,6 +37,15 @@ public abstract class GameTest
 	protected void Enter(string path, string signal = "body_entered") =>
 		game.Emit(path, signal, signal.StartsWith("area") ? PlayerPath + "/Area2D" : PlayerPath);
 
+	// Uses a level object with E, the player's area in its Area2D; its event opens under the root.
+	protected T OpenEvent<T>(string levelObject, string eventName) where T : class
+	{
+		StartLevel();
+		Enter(Level + "/" + levelObject + "/Area2D", "area_entered");
+		game.Press("E");
+		return game.Node<T>("GameRoot/" + eventName);
+	}
+
 	protected void StartFight(string enemy = "Enemy")
 	{
 		StartLevel();

@@ -63,6 +63,8 @@ public class MenuTests : GameTest
 		StartLevel();
 		Enter(Level + "/TurnDecreaseRoom/Area2D");
 		Assert.Equal(19, Player.Turns);
+		game.Wait(0.1);
+		Assert.Equal("Turns: 19", Text(PlayerPath + "/HUD/Turns"));
 		Assert.Equal(19, Player.turnUI.GetChildren().Count(mark => ((CanvasItem)mark).Visible));
 	}
 

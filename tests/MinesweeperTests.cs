@@ -6,13 +6,7 @@ public class MinesweeperTests : GameTest
 {
 	private const string Board = "GameRoot/Minesweeper";
 
-	private scr_minesweeper Open()
-	{
-		StartLevel();
-		Enter(Level + "/Trashcan/Area2D", "area_entered");
-		game.Press("E");
-		return game.Node<scr_minesweeper>(Board);
-	}
+	private scr_minesweeper Open() => OpenEvent<scr_minesweeper>("Trashcan", "Minesweeper");
 
 	private static scr_minesweeper_tile[] Tiles(scr_minesweeper board) => board.GetNode("Tiles").GetChildren().Cast<scr_minesweeper_tile>().ToArray();
 	private void Click(scr_minesweeper_tile tile) => game.Click(PathOf(tile.panel));

@@ -9,11 +9,9 @@ public class SlotMachineTests : GameTest
 
 	private scr_slot_machine OpenMachine()
 	{
-		StartLevel();
-		Enter(Level + "/Terminal/Area2D", "area_entered");
-		game.Press("E");
+		var machine = OpenEvent<scr_slot_machine>("Terminal", "SlotMachine");
 		GD.Seed(1);
-		return game.Node<scr_slot_machine>(Machine);
+		return machine;
 	}
 
 	private scr_reel Reel(int n) => game.Node<scr_reel>(Machine + "/Panel/ReelContainer/Reel" + n);

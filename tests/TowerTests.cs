@@ -6,13 +6,7 @@ public class TowerTests : GameTest
 {
 	private const string Tower = "GameRoot/Tower";
 
-	private scr_tower Open()
-	{
-		StartLevel();
-		Enter(Level + "/CoffeeMachine/Area2D", "area_entered");
-		game.Press("E");
-		return game.Node<scr_tower>(Tower);
-	}
+	private scr_tower Open() => OpenEvent<scr_tower>("CoffeeMachine", "Tower");
 
 	// The rows of tiles, the bottom row first.
 	private scr_tower_tile[][] Rows(scr_tower tower) => Enumerable.Reverse(tower.GetNode("PanelContainer/Rows").GetChildren())

@@ -107,7 +107,7 @@ namespace Host
 			return null;
 		}
 
-		// The tree under a node: name, script class, hidden marker, texts, where bodies stand.
+		// The tree under a node: name, script class, hidden marker, texts and tips, where bodies stand.
 		public string Show(string path = "")
 		{
 			var start = path == "" ? Tree.Root : Find(path);
@@ -123,7 +123,11 @@ namespace Host
 			switch (node)
 			{
 				case Label label: text.Append(" \"").Append(label.Text).Append('"'); break;
-				case Button button: text.Append(" \"").Append(button.Text).Append('"').Append(button.Disabled ? " [disabled]" : ""); break;
+				case BaseButton button:
+					if (button is Button b) text.Append(" \"").Append(b.Text).Append('"');
+					if (button.Disabled) text.Append(" [disabled]");
+					if (button.TooltipText != "") text.Append(" tip: ").Append(button.TooltipText.Replace('\n', ' '));
+					break;
 				case Godot.Range range: text.Append(" = ").Append(range.Value.ToString(CultureInfo.InvariantCulture)); break;
 				case PhysicsBody2D body: text.Append(" at ").Append(body.Position); break;
 			}

@@ -13,6 +13,10 @@ public partial class scr_player_overworld : scr_entity
 	{
 		scr_globals.player = this;
 		GetNode<Area2D>("Area2D").AreaEntered += Area_AreaEntered;
+	}
+
+	public override void _Process(double delta)
+	{
 		UpdatePlayerGui();
 	}
 

@@ -25,6 +25,7 @@ public partial class scr_minesweeper : Node2D
 		{
 			scr_minesweeper_tile tile = tileScene.Instantiate<scr_minesweeper_tile>();
 			tile.minesweeper = this;
+			tile.Name = "Tile" + i;
 			tiles.AddChild(tile);
 		}
 

@@ -23,6 +23,7 @@ public partial class scr_tower : Node2D
 		for (int r = 0; r < height; r++)
 		{
 			HBoxContainer row = new HBoxContainer();
+			row.Name = "Row" + (height - r);
 			int walkable = (int)(GD.Randi() % width);
 			for (int i = 0; i < width; i++)
 			{
@@ -30,6 +31,7 @@ public partial class scr_tower : Node2D
 				tile.tower = this;
 				tile.walkable = i == walkable;
 				tile.disabled = r != height - 1;
+				tile.Name = "Tile" + i;
 				row.AddChild(tile);
 			}
 			rows.AddChild(row);

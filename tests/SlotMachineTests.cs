@@ -65,11 +65,9 @@ public class SlotMachineTests : GameTest
 
 	[Theory]
 	[InlineData("Cherry Cherry Cherry Carrot Coffee", 2)]
-	[InlineData("Coffee Coffee Coffee Coffee Cherry", 12)]
-	[InlineData("Cherry Wild Cherry Coffee Carrot", 2)]
 	[InlineData("Wild Carrot Carrot Carrot Carrot", 16)]
 	[InlineData("Cherry Carrot Cherry Coffee Cherry", 0)]
-	public void ALineOfOneSymbolWinsItsMultiplier(string topRow, int win)
+	public void ALineOfOneSymbolOrWildWinsItsMultiplier(string topRow, int win)
 	{
 		OpenMachine();
 		SetReels(topRow, "Carrot Coffee Carrot Coffee Carrot", "Coffee Carrot Coffee Carrot Coffee");

@@ -11,9 +11,6 @@ namespace Godot
 		public Color Modulate { get; set; } = Colors.White;
 		public Color SelfModulate { get; set; } = Colors.White;
 
-		public void Show() => Visible = true;
-		public void Hide() => Visible = false;
-
 		public bool IsVisibleInTree()
 		{
 			for (Node node = this; node != null; node = node.GetParent())
@@ -42,14 +39,12 @@ namespace Godot
 	public class CanvasLayer : Node
 	{
 		public bool Visible { get; set; } = true;
-		public int Layer { get; set; } = 1;
 	}
 
 	public class Node2D : CanvasItem
 	{
 		public Vector2 Position { get; set; }
 		public Vector2 Scale { get; set; } = Vector2.One;
-		public float Rotation { get; set; }
 
 		public Vector2 GlobalPosition
 		{
@@ -88,10 +83,7 @@ namespace Godot
 
 	public class PhysicsBody2D : CollisionObject2D { }
 
-	public class CharacterBody2D : PhysicsBody2D
-	{
-		public Vector2 Velocity { get; set; }
-	}
+	public class CharacterBody2D : PhysicsBody2D { }
 
 	public class CollisionShape2D : Node2D
 	{
@@ -140,16 +132,14 @@ namespace Godot
 		private bool playing;
 
 		public float SpeedScale { get; set; } = 1f;
-		public StringName CurrentAnimation { get; private set; } = new StringName();
-
-		public bool IsPlaying() => playing;
+		private StringName currentAnimation = new StringName();
 
 		public void Play(StringName name = null, double customBlend = -1, float customSpeed = 1f, bool fromEnd = false)
 		{
-			if (name == null || name.IsEmpty) name = CurrentAnimation;
+			if (name == null || name.IsEmpty) name = currentAnimation;
 			if (GetAnimation(name) == null) { GD.PrintErr($"Animation not found: {name}"); return; }
-			if (name != CurrentAnimation || !playing) position = 0;
-			CurrentAnimation = name;
+			if (name != currentAnimation || !playing) position = 0;
+			currentAnimation = name;
 			playing = true;
 		}
 
@@ -162,12 +152,12 @@ namespace Godot
 		internal override void EngineProcess(double delta)
 		{
 			if (!playing) return;
-			var animation = GetAnimation(CurrentAnimation);
+			var animation = GetAnimation(currentAnimation);
 			position += delta * SpeedScale;
 			if (position < animation.Length) return;
 			if (animation.LoopMode != Animation.LoopModeEnum.None) { position %= animation.Length; return; }
 			playing = false;
-			EmitSignal("animation_finished", CurrentAnimation);
+			EmitSignal("animation_finished", currentAnimation);
 		}
 	}
 }

@@ -70,9 +70,7 @@ namespace Godot.Collections
 			set { if (!items.ContainsKey(Key(key))) keys.Add(key); items[Key(key)] = value; }
 		}
 
-		public int Count => items.Count;
 		public void Add(Variant key, Variant value) => this[key] = value;
-		public bool ContainsKey(Variant key) => items.ContainsKey(Key(key));
 
 		private static object Key(Variant key) => key.Obj is StringName s ? s.ToString() : key.Obj;
 

@@ -7,8 +7,8 @@ namespace Godot
 	public class Control : CanvasItem
 	{
 		public enum MouseFilterEnum { Stop, Pass, Ignore }
-		public enum CursorShape { Arrow, Ibeam, PointingHand, Cross, Wait, Busy, Drag, CanDrop, Forbidden }
-		public enum LayoutPreset { TopLeft, TopRight, BottomLeft, BottomRight, CenterLeft, CenterTop, CenterRight, CenterBottom, Center, LeftWide, TopWide, RightWide, BottomWide, VcenterWide, HcenterWide, FullRect }
+		public enum CursorShape { Arrow, Ibeam, PointingHand }
+		public enum LayoutPreset { TopLeft, Center = 8 }
 
 		public Vector2 Position { get; set; }
 		public Vector2 Size { get; set; }
@@ -80,8 +80,6 @@ namespace Godot
 		public bool Disabled { get; set; }
 
 		public event Action Pressed { add => AddEvent("pressed", value); remove => RemoveEvent("pressed", value); }
-		public event Action ButtonDown { add => AddEvent("button_down", value); remove => RemoveEvent("button_down", value); }
-		public event Action ButtonUp { add => AddEvent("button_up", value); remove => RemoveEvent("button_up", value); }
 
 		public virtual void _Pressed() { }
 
@@ -104,7 +102,6 @@ namespace Godot
 
 		public double MinValue { get; set; }
 		public double MaxValue { get; set; } = 100;
-		public double Step { get; set; } = 1;
 
 		public double Value
 		{
@@ -118,8 +115,6 @@ namespace Godot
 				EmitSignal("value_changed", clamped);
 			}
 		}
-
-		public event Action<double> ValueChanged { add => AddEvent("value_changed", value); remove => RemoveEvent("value_changed", value); }
 
 		public virtual void _ValueChanged(double newValue) { }
 	}

@@ -10,11 +10,11 @@ using System.Runtime.CompilerServices;
 namespace Godot
 {
 	public enum Error { Ok, Failed }
-	public enum PropertyHint { None, Range, Enum, MultilineText = 18 }
+	public enum PropertyHint { None, MultilineText = 18 }
 	public enum HorizontalAlignment { Left, Center, Right, Fill }
 	public enum Key
 	{
-		None = 0, Escape = 4194305,
+		None = 0,
 		A = 65, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
 	}
 
@@ -56,10 +56,7 @@ namespace Godot
 	public sealed class NodePath : IEquatable<NodePath>
 	{
 		private readonly string path;
-		public NodePath() { path = ""; }
 		public NodePath(string path) { this.path = path ?? ""; }
-		public bool IsAbsolute() => path.StartsWith("/");
-		public bool IsEmpty => path.Length == 0;
 		public static implicit operator NodePath(string from) => new NodePath(from);
 		public static implicit operator string(NodePath from) => from?.path;
 		public bool Equals(NodePath other) => other is not null && other.path == path;
@@ -106,11 +103,6 @@ namespace Godot
 
 		public T As<T>() => (T)ObjectConvert.To(obj, typeof(T));
 		public NodePath AsNodePath() => obj as NodePath ?? new NodePath(obj?.ToString());
-		public string AsString() => obj?.ToString() ?? "";
-		public int AsInt32() => Convert.ToInt32(obj, CultureInfo.InvariantCulture);
-		public double AsDouble() => Convert.ToDouble(obj, CultureInfo.InvariantCulture);
-		public bool AsBool() => obj is bool b && b;
-		public GodotObject AsGodotObject() => obj as GodotObject;
 		public override string ToString() => obj?.ToString() ?? "<null>";
 
 		public static implicit operator Variant(bool from) => new Variant(from);
@@ -127,9 +119,6 @@ namespace Godot
 		public static implicit operator Variant(Callable from) => new Variant(from);
 		public static implicit operator Variant(Collections.Dictionary from) => new Variant(from);
 		public static explicit operator Callable(Variant from) => (Callable)from.obj;
-		public static explicit operator int(Variant from) => from.AsInt32();
-		public static explicit operator string(Variant from) => from.AsString();
-		public static explicit operator NodePath(Variant from) => from.AsNodePath();
 	}
 
 	// Turns engine values into the types that C# members and parameters ask for (stand-in).
@@ -217,8 +206,6 @@ namespace Godot
 
 		public static Callable From(Action action) => new Callable(action);
 		public static Callable From<T0>(Action<T0> action) => new Callable(action);
-		public static Callable From<T0, T1>(Action<T0, T1> action) => new Callable(action);
-		public static Callable From<TResult>(Func<TResult> func) => new Callable(func);
 		internal static Callable FromDelegate(Delegate function) => new Callable(function);
 
 		public Variant Call(params Variant[] args)
@@ -245,7 +232,7 @@ namespace Godot
 		public override int GetHashCode() => function?.GetHashCode() ?? HashCode.Combine(target, method?.ToString());
 	}
 
-	public class GodotObject : IDisposable
+	public class GodotObject
 	{
 		private static ulong nextId = 1;
 		private readonly ulong instanceId = nextId++;
@@ -254,10 +241,6 @@ namespace Godot
 
 		public enum ConnectFlags : uint { Deferred = 1, Persist = 2, OneShot = 4, ReferenceCounted = 8 }
 
-		public ulong GetInstanceId() => instanceId;
-		public static bool IsInstanceValid(GodotObject instance) => instance != null && !instance.freed;
-		public void Dispose() { }
-		public virtual void _Notification(int what) { }
 
 		public Error Connect(StringName signal, Callable callable, uint flags = 0)
 		{
@@ -271,9 +254,6 @@ namespace Godot
 		{
 			if (connections.TryGetValue(signal, out var list)) list.RemoveAll(c => c.callable.Equals(callable));
 		}
-
-		public bool IsConnected(StringName signal, Callable callable) =>
-			connections.TryGetValue(signal, out var list) && list.Any(c => c.callable.Equals(callable));
 
 		public Collections.Array<Collections.Dictionary> GetSignalConnectionList(StringName signal)
 		{
@@ -358,17 +338,11 @@ namespace Godot
 		private static Random random = new Random();
 
 		public static void Print(string what) => Console.WriteLine(what);
-		public static void Print(params object[] what) => Console.WriteLine(string.Concat(what.Select(w => w?.ToString())));
 		public static void PrintErr(string what) => Console.Error.WriteLine("ERROR: " + what);
-		public static void PrintErr(params object[] what) => PrintErr(string.Concat(what.Select(w => w?.ToString())));
-		public static void PushError(string message) => PrintErr(message);
 
 		public static void Seed(ulong seed) => random = new Random((int)seed);
-		public static void Randomize() => random = new Random();
 		public static uint Randi() => (uint)random.NextInt64(0, 1L << 32);
-		public static float Randf() => (float)random.NextDouble();
 		public static double RandRange(double from, double to) => from + random.NextDouble() * (to - from);
-		public static int RandRange(int from, int to) => random.Next(from, to + 1);
 
 		// Box-Muller transform
 		public static double Randfn(double mean, double deviation)
@@ -384,17 +358,11 @@ namespace Godot
 	public static class Mathf
 	{
 		public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
-		public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
-		public static double Clamp(double value, double min, double max) => value < min ? min : value > max ? max : value;
 		public static int Max(int a, int b) => a > b ? a : b;
-		public static float Max(float a, float b) => a > b ? a : b;
 		public static int Min(int a, int b) => a < b ? a : b;
-		public static float Min(float a, float b) => a < b ? a : b;
 		public static int RoundToInt(double s) => (int)Math.Round(s, MidpointRounding.AwayFromZero);
-		public static int RoundToInt(float s) => (int)Math.Round(s, MidpointRounding.AwayFromZero);
 		public static float Abs(float s) => Math.Abs(s);
 		public static int Sign(float s) => Math.Sign(s);
-		public static float Lerp(float from, float to, float weight) => from + (to - from) * weight;
 	}
 
 	public static class StringExtensions

@@ -19,7 +19,6 @@ namespace Godot
 		public static Vector2 Right => new Vector2(1, 0);
 
 		public Vector2 Abs() => new Vector2(Math.Abs(X), Math.Abs(Y));
-		public float Length() => MathF.Sqrt(X * X + Y * Y);
 		public Vector2 Lerp(Vector2 to, float weight) => new Vector2(X + (to.X - X) * weight, Y + (to.Y - Y) * weight);
 
 		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.X + b.X, a.Y + b.Y);
@@ -75,7 +74,5 @@ namespace Godot
 	public static class Colors
 	{
 		public static Color White => new Color(1, 1, 1);
-		public static Color Black => new Color(0, 0, 0);
-		public static Color Transparent => new Color(1, 1, 1, 0);
 	}
 }

@@ -31,10 +31,6 @@ namespace Godot
 			set { name = value ?? new StringName(); parent?.MakeNameUnique(this); }
 		}
 
-		public event Action TreeEntered { add => AddEvent("tree_entered", value); remove => RemoveEvent("tree_entered", value); }
-		public event Action TreeExiting { add => AddEvent("tree_exiting", value); remove => RemoveEvent("tree_exiting", value); }
-		public event Action Ready { add => AddEvent("ready", value); remove => RemoveEvent("ready", value); }
-
 		public virtual void _EnterTree() { }
 		public virtual void _ExitTree() { }
 		public virtual void _Ready() { }
@@ -49,7 +45,6 @@ namespace Godot
 		internal void BecomeRoot(SceneTree sceneTree) { tree = sceneTree; ready = true; }
 		public bool IsInsideTree() => tree != null;
 		public bool IsQueuedForDeletion() => queuedForDeletion;
-		public bool IsNodeReady() => ready;
 
 		public void AddChild(Node node, bool forceReadableName = false, InternalMode @internal = InternalMode.Disabled)
 		{
@@ -248,7 +243,7 @@ namespace Godot
 			return copy;
 		}
 
-		public override string ToString() => $"{Name}:<{GetType().Name}#{GetInstanceId()}>";
+		public override string ToString() => $"{Name}:{base.ToString()}";
 	}
 
 	public class Viewport : Node { }
@@ -303,9 +298,6 @@ namespace Godot
 			timers.Add(timer);
 			return timer;
 		}
-
-		public Collections.Array<Node> GetNodesInGroup(StringName group) =>
-			new Collections.Array<Node>(Root.Descendants().Where(n => n.IsInGroup(group)));
 
 		internal void AddTween(Tween tween) => tweens.Add(tween);
 		internal static void Defer(Action action) => deferred.Enqueue(action);
@@ -395,7 +387,6 @@ namespace Godot
 	public class InputEvent : Resource
 	{
 		public virtual bool IsActionPressed(StringName action, bool allowEcho = false, bool exactMatch = false) => false;
-		public virtual bool IsPressed() => false;
 	}
 
 	public class InputEventAction : InputEvent
@@ -403,7 +394,6 @@ namespace Godot
 		public StringName Action { get; set; } = new StringName();
 		public bool Pressed { get; set; }
 		public override bool IsActionPressed(StringName action, bool allowEcho = false, bool exactMatch = false) => Pressed && Action == action;
-		public override bool IsPressed() => Pressed;
 	}
 
 	public class Tweener : RefCounted
@@ -502,8 +492,6 @@ namespace Godot
 		private T Append<T>(T step) where T : Tweener { steps.Add(step); return step; }
 
 		public void Stop() { stopped = true; }
-		public void Kill() { stopped = true; }
-		public bool IsRunning() => !stopped && index < steps.Count;
 
 		// False once the tween is over and can be dropped.
 		internal bool Step(double delta)

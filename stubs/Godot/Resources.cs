@@ -203,10 +203,7 @@ namespace Godot
 
 	public class RegExMatch : RefCounted
 	{
-		private readonly Match match;
-		internal RegExMatch(Match match) { this.match = match; }
-		public string GetString(int group = 0) => match.Groups[group].Value;
-		public int GetStart(int group = 0) => match.Groups[group].Index;
+		internal RegExMatch(Match match) { }
 	}
 
 	public class RegEx : RefCounted

@@ -22,11 +22,9 @@ namespace Godot
 		}
 
 		// The global position of the canvas item this one is placed in.
-		protected Vector2 ParentOrigin() => OriginOf(this);
-
-		private static Vector2 OriginOf(Node node)
+		protected Vector2 ParentOrigin()
 		{
-			for (var parent = node.GetParent(); parent != null; parent = parent.GetParent())
+			for (var parent = GetParent(); parent != null; parent = parent.GetParent())
 			{
 				if (parent is Node2D n) return n.GlobalPosition;
 				if (parent is Control c) return c.GlobalPosition;

@@ -474,6 +474,7 @@ namespace Godot
 		private readonly List<Tweener> steps = new();
 		private int index;
 		private bool started;
+		private bool stepStarted;
 		private bool stopped;
 
 		internal Tween(Node bound)
@@ -512,7 +513,5 @@ namespace Godot
 			EmitSignal("finished");
 			return false;
 		}
-
-		private bool stepStarted;
 	}
 }

@@ -38,13 +38,12 @@ namespace Godot
 		public virtual void _PhysicsProcess(double delta) { }
 		public virtual void _Input(InputEvent @event) { }
 
-		// Engine-side work of a node in each frame (animations), and of GUI input (buttons).
+		// Engine-side work of a node in each frame (animations).
 		internal virtual void EngineProcess(double delta) { }
 
 		public SceneTree GetTree() => tree;
 		internal void BecomeRoot(SceneTree sceneTree) { tree = sceneTree; ready = true; }
 		public bool IsInsideTree() => tree != null;
-		public bool IsQueuedForDeletion() => queuedForDeletion;
 
 		public void AddChild(Node node, bool forceReadableName = false, InternalMode @internal = InternalMode.Disabled)
 		{

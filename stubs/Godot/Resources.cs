@@ -99,6 +99,7 @@ namespace Godot
 			{
 				Resource currentResource = null;
 				Resource main = null;
+				string currentId = null;  // of the sub_resource being read; null for the main resource
 				foreach (string raw in text.Split('\n'))
 				{
 					string line = raw.Trim();
@@ -114,9 +115,11 @@ namespace Godot
 								external[attributes["id"]] = attributes["type"] == "Script" ? ScriptClass(attributes["path"]) : Load(attributes["path"]);
 								break;
 							case "sub_resource":
-								currentResource = internals[attributes["id"]] = new Resource();
+								currentId = attributes["id"];
+								currentResource = internals[currentId] = new Resource();
 								break;
 							case "resource":
+								currentId = null;
 								currentResource = main = new Resource();
 								break;
 						}
@@ -129,8 +132,8 @@ namespace Godot
 					if (key == "script")
 					{
 						var instance = (Resource)Activator.CreateInstance((System.Type)value);
-						foreach (var pair in internals.Where(p => p.Value == currentResource).ToList()) internals[pair.Key] = instance;
-						if (main == currentResource) main = instance;
+						if (currentId != null) internals[currentId] = instance;
+						else main = instance;
 						currentResource = instance;
 					}
 					else currentResource.Set(key, Variant.Wrap(value));

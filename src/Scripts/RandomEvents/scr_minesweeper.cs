@@ -73,6 +73,5 @@ public partial class scr_minesweeper : Node2D
 		{
 			player.Balance += lootedScrab;
 		}
-		player.UpdatePlayerGui();
 	}
 }

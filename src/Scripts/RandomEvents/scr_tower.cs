@@ -48,6 +48,5 @@ public partial class scr_tower : Node2D
 		scr_globals.currentCamera.Enabled = true;
 
 		player.Balance += wonValue;
-		player.UpdatePlayerGui();
 	}
 }

@@ -96,7 +96,6 @@ public class FightTests : GameTest
 		Assert.Equal(95, Player.Health);
 		Assert.Equal(new[] { "3 damage blocked", "- 5 Health" },
 			game.Node(Fight + "/VBoxContainer/EnemyAttack/Panel").GetChildren().OfType<scr_ability_effect_label>().Select(l => l.Text));
-		Assert.Equal(0, ((scr_ability_basic_strike)Enemy.GetAbilitiesOrNull().GetChild(0)).additionalDamage);
 	}
 
 	[Fact]

@@ -415,7 +415,7 @@ public partial class scr_turnbased_fight : Node2D
                 ability.ResetMutators();
             }
         }));
-        tween.TweenCallback(Callable.From(() => enemyAbility.ResetMutators()));
+        enemyAbility.ResetMutators();
         tween.TweenCallback(Callable.From(() =>
         {
             Label enemyFinished = (Label)GetNode("Background/VBoxContainer/EnemyAttack/Panel/FinishedLabel");

@@ -121,4 +121,22 @@ public class SlotMachineTests : GameTest
 		Assert.Equal(15, machine.GetNode<Label>("UI/VBoxContainer/HBoxContainer2/TotalWin").Text.ToInt());
 		Assert.Equal(20 + 15, Player.Balance);
 	}
+
+	[Fact]
+	public void WhenTheLastGamesPicksWinNoSpinsTheMachineClosesAndPaysTheTotalWin()
+	{
+		var machine = OpenMachine();
+		game.Node<Label>(Machine + "/UI/VBoxContainer/HBoxContainer/FreeGamesLeft2").Text = "0";
+		SetReels("Star Carrot Star Coffee Cherry", "Carrot Coffee Carrot Star Carrot", "Coffee Carrot Coffee Carrot Coffee");
+		machine.FinishSpin();
+		game.Wait(2.1);
+		GD.Seed(2); // the three picks pay scrap
+		for (int pick = 1; pick <= 3; pick++) game.Click(Machine + "/FreeGamesPanel/Picks/Pick" + pick);
+		Assert.Equal(0, Label("FreeGamesPanel/FreeGames"));
+		int totalWin = 4 + Label("FreeGamesPanel/Multiplier");
+		game.Wait(3.2);
+		Assert.Null(game.Node(Machine));
+		Assert.True(game.Node<Camera2D>(PlayerPath + "/Camera2D").Enabled);
+		Assert.Equal(20 + totalWin, Player.Balance);
+	}
 }

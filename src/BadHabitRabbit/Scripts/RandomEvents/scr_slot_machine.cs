@@ -201,6 +201,7 @@ public partial class scr_slot_machine : Control
             GetNode<scr_spin_slider>("SpinSlider/Panel").disabled = false;
 			freeGamesPanel.Visible = false;
 			ResetFreeGamesPanelButtons(freeGamesPanel);
+			if (GamesLeft <= 0) EndRandomEvent(TotalWin);
         }));
 	}
 

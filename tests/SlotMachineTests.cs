@@ -34,6 +34,15 @@ public class SlotMachineTests : GameTest
 		}
 	}
 
+	// Three stars on the reels: the spin wins 4 and the free-games picks open.
+	private void OpenFreeGames(scr_slot_machine machine)
+	{
+		SetReels("Star Carrot Star Coffee Cherry", "Carrot Coffee Carrot Star Carrot", "Coffee Carrot Coffee Carrot Coffee");
+		machine.FinishSpin();
+		Assert.Equal(4, TotalWin);
+		game.Wait(2.1);
+	}
+
 	[Fact]
 	public void TheTerminalOpensTheSlotMachineWhereThePlayerLooksOnce()
 	{
@@ -79,10 +88,7 @@ public class SlotMachineTests : GameTest
 	public void ThreeStarsOpenTheFreeGamesWhosePicksPayScrapOrSpins()
 	{
 		var machine = OpenMachine();
-		SetReels("Star Carrot Star Coffee Cherry", "Carrot Coffee Carrot Star Carrot", "Coffee Carrot Coffee Carrot Coffee");
-		machine.FinishSpin();
-		Assert.Equal(4, TotalWin);
-		game.Wait(2.1);
+		OpenFreeGames(machine);
 		Assert.True(game.Node<CanvasItem>(Machine + "/FreeGamesPanel").Visible);
 		Assert.Equal(3, Label("FreeGamesPanel/PicksLeft"));
 
@@ -127,9 +133,7 @@ public class SlotMachineTests : GameTest
 	{
 		var machine = OpenMachine();
 		game.Node<Label>(Machine + "/UI/VBoxContainer/HBoxContainer/FreeGamesLeft2").Text = "0";
-		SetReels("Star Carrot Star Coffee Cherry", "Carrot Coffee Carrot Star Carrot", "Coffee Carrot Coffee Carrot Coffee");
-		machine.FinishSpin();
-		game.Wait(2.1);
+		OpenFreeGames(machine);
 		GD.Seed(2); // the three picks pay scrap
 		for (int pick = 1; pick <= 3; pick++) game.Click(Machine + "/FreeGamesPanel/Picks/Pick" + pick);
 		Assert.Equal(0, Label("FreeGamesPanel/FreeGames"));

@@ -99,6 +99,22 @@ public class FightTests : GameTest
 	}
 
 	[Fact]
+	public void AnEnemyWithoutAbilitiesEndsTheDefensePhaseWithNoHit()
+	{
+		StartLevel();
+		var abilities = game.Node(Level + "/Enemy/Abilities");
+		abilities.GetParent().RemoveChild(abilities);
+		game.Emit(PlayerPath + "/Area2D", "area_entered", Level + "/Enemy/Sprite");
+		NextPhase();
+		NextPhase();
+		NextPhase();
+		NextPhase(7);
+		Assert.True(game.Node<CanvasItem>(Fight + "/VBoxContainer/EnemyAttack/Panel/FinishedLabel").Visible);
+		Assert.True(game.Node<CanvasItem>(Fight + "/NextPhase").Visible);
+		Assert.Equal(100, Player.Health);
+	}
+
+	[Fact]
 	public void EndTurnStartsANewTurnAndACastAbilityWaitsForItsCooldown()
 	{
 		StartFight();

@@ -82,6 +82,11 @@ public class SlotMachineTests : GameTest
 		SetReels(topRow, "Carrot Coffee Carrot Coffee Carrot", "Coffee Carrot Coffee Carrot Coffee");
 		game.Node<scr_slot_machine>(Machine).FinishSpin();
 		Assert.Equal(win, TotalWin);
+		// The symbols' textures dim, a line's light up again
+		game.Wait(0.3);
+		var topLeft = Reel(1).GetShowingSymbols()[0];
+		Assert.Equal(1, topLeft.Modulate.A);
+		Assert.Equal(win > 0 ? 1 : 0.3f, topLeft.symbolTexture.Modulate.A, 0.01f);
 	}
 
 	[Fact]

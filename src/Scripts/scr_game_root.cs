@@ -16,12 +16,14 @@ public partial class scr_game_root : Node
 		if (scr_globals.gameOver)
 		{
 			scr_globals.gameOver = false;
+			GetNodeOrNull("SceLevel")?.QueueFree();
 			ShowScreen(scr_globals.gameOverSceneInstance);
 			NewPlayer();
 		}
 		else if (scr_globals.gameWon)
 		{
 			scr_globals.gameWon = false;
+			GetNodeOrNull("SceLevel")?.QueueFree();
 			ShowScreen(scr_globals.gameWonSceneInstance);
 			NewPlayer();
 		}

@@ -16,6 +16,7 @@ public partial class scr_ability_precision_bet : scr_ability
 		{
 			((scr_ability_basic_strike)attackAbilityStack[index + 1]).additionalDamage += (int)(host.DefaultAttackDamage * .5f);
 		}
+		else { return ""; }
 		return "+" + ((int)(host.DefaultAttackDamage * .5f)).ToString() + " damage for next attack";
 	}
 }

@@ -17,11 +17,12 @@ public partial class scr_ability_risky_investment : scr_ability
 			((scr_ability_basic_strike)attackAbilityStack[index + 1]).additionalDamage += (int)(host.DefaultAttackDamage * .5f);
 			host.Health -= Mathf.Max(host.DefaultAttackDamage/2, 1);
 		}
-		if (attackAbilityStack[index + 1] is scr_ability_all_in_blast)
+		else if (attackAbilityStack[index + 1] is scr_ability_all_in_blast)
 		{
 			((scr_ability_all_in_blast)attackAbilityStack[index + 1]).additionalDamage += (int)(host.DefaultAttackDamage * .5f);
 			host.Health -= Mathf.Max(host.DefaultAttackDamage/2, 1);
 		}
+		else { return ""; }
 		return "Next attack deals " + ((int)(host.DefaultAttackDamage * .5f)).ToString() + " more damage";
 	}
 }

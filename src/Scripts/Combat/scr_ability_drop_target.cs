@@ -18,6 +18,7 @@ public partial class scr_ability_drop_target : ScrollContainer
 		scr_ability_drag_target nodePath = GetNode<scr_ability_drag_target>(data.AsNodePath());
 		
 		if (dropTargetType == DropTargetType.AbilitiesActive 
+			&& nodePath.DragTargetType == DragTargetType.Abilities
 			&& fight.Player.Turns < nodePath.Ability.TurnCost)
 		{
 			Label turnLabel = fight.GetNode<Label>("Background/PlayerUI/Stats/Turns");

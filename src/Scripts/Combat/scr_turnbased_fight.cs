@@ -335,6 +335,13 @@ public partial class scr_turnbased_fight : Node2D
             }
         }
         Node enemyAbilitiesContainer = GetNode("Background/EnemyUI/EnemyAbilities");
+        // An enemy without abilities has no attack: the phase is done
+        if (enemyAbilitiesContainer.GetChildCount() == 0)
+        {
+            GetNode<Label>("Background/VBoxContainer/EnemyAttack/Panel/FinishedLabel").Visible = true;
+            phaseSlider.Visible = true;
+            return;
+        }
         scr_ability enemyAbility = (enemyAbilitiesContainer.GetChild((int)GD.Randi() % enemyAbilitiesContainer.GetChildCount()) as scr_ability_drag_target).Ability;
         Tween tween = CreateTween();
         tween.TweenInterval(1);

@@ -64,6 +64,7 @@ public partial class scr_minesweeper : Node2D
 	public void EndRandomEvent()
 	{
 		scr_globals.rootNode.RemoveChild(this);
+		QueueFree();
 		scr_globals.currentCamera.Enabled = false;
 		scr_globals.currentCamera = player.GetNode<Camera2D>("Camera2D");
 		scr_globals.currentCamera.Enabled = true;

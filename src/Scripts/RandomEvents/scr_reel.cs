@@ -118,7 +118,7 @@ public partial class scr_reel : Panel
 
 					if (!allowFreeGames)
 					{
-						if (newSymbol.SymbolName == "Star") continue;
+						if (newSymbol.SymbolName == "Star") { newSymbol.QueueFree(); continue; }
 					}
 
 					foreach (var setSymbol in symbols)
@@ -129,8 +129,9 @@ public partial class scr_reel : Panel
 						}
 					}
 					if (count < newSymbol.maxReelOccurance) break;
+					newSymbol.QueueFree();
 				}
-				if (wild) newSymbol = slotMachine.GetWildSymbol();
+				if (wild) { newSymbol.QueueFree(); newSymbol = slotMachine.GetWildSymbol(); }
 				newSymbol.Position = new Vector2(0, -symbol.Size.Y - seperation + distanceToDestroy);
 				newSymbol.Name = newSymbol.Name;
 				symbols.Add(newSymbol);

@@ -43,6 +43,7 @@ public partial class scr_tower : Node2D
 	public void EndRandomEvent(int wonValue)
 	{
 		scr_globals.rootNode.RemoveChild(this);
+		QueueFree();
 		scr_globals.currentCamera.Enabled = false;
 		scr_globals.currentCamera = player.GetNode<Camera2D>("Camera2D");
 		scr_globals.currentCamera.Enabled = true;

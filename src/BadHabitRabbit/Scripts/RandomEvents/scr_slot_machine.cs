@@ -394,7 +394,7 @@ public partial class scr_slot_machine : Control
 				shownVertical[i].Add(shownSymbols[j][i]);
 				shownNames[i].Add(shownSymbols[j][i].SymbolName);
 				
-				CreateTween().TweenProperty(shownSymbols[j][i], "modulate", new Color(1, 1, 1, 0.3f), 0.1f).SetTrans(Tween.TransitionType.Cubic);
+				CreateTween().TweenProperty(shownSymbols[j][i].symbolTexture, "modulate", new Color(1, 1, 1, 0.3f), 0.1f).SetTrans(Tween.TransitionType.Cubic);
 				PlaySnapSound();
 				PlayMechanicalSnapSound();
 			}

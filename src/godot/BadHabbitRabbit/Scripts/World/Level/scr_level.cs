@@ -33,7 +33,7 @@ public partial class scr_level : Node2D
                 player = scr_globals.playerSceneInstance as scr_player_overworld;
                 GD.Print("Local: " + player);
                 player.GlobalPosition = (node as Node2D).GlobalPosition;
-                player.DestinationReached += delegate { player.playerTurn = false; };
+                player.DestinationReached += endPlayerTurn;
                 levelNode.AddChild(player);
             } else if (findEenemySpawnPoint.Search(node.Name) != null && scr_globals.enemyScene != null) {
                 scr_enemy enemy = scr_globals.enemyScene.Instantiate() as scr_enemy;
@@ -76,6 +76,16 @@ public partial class scr_level : Node2D
 
     private void nextTurn() {
         currentTurn++;
+    }
+
+    private void endPlayerTurn() {
+        player.playerTurn = false;
+    }
+
+    // The player outlives the level: its handler leaves with the level
+    public override void _ExitTree()
+    {
+        player.DestinationReached -= endPlayerTurn;
     }
 
     protected void LoadLevelScene() {

@@ -16,44 +16,44 @@ public partial class scr_tower_tile : Panel
     this.tower.currentValue = 0;
     this.tower.state = GameState.InActive;
     Tween tween = this.CreateTween();
-    tween.TweenProperty((GodotObject) this, (NodePath) "self_modulate", (Variant) new Color("D93D3D"), 0.1f).SetTrans(Tween.TransitionType.Cubic);
-    tween.TweenProperty((GodotObject) this, (NodePath) "self_modulate", (Variant) new Color("E8E9EB"), 0.1f).SetTrans(Tween.TransitionType.Cubic);
-    tween.TweenProperty((GodotObject) this, (NodePath) "self_modulate", (Variant) new Color("D93D3D"), 0.1f).SetTrans(Tween.TransitionType.Cubic);
-    tween.TweenProperty((GodotObject) this, (NodePath) "self_modulate", (Variant) new Color("E8E9EB"), 0.1f).SetTrans(Tween.TransitionType.Cubic);
-    tween.TweenProperty((GodotObject) this, (NodePath) "self_modulate", (Variant) new Color("D93D3D"), 0.1f).SetTrans(Tween.TransitionType.Cubic);
-    tween.TweenProperty((GodotObject) this, (NodePath) "self_modulate", (Variant) new Color("E8E9EB"), 0.1f).SetTrans(Tween.TransitionType.Cubic);
-    tween.TweenProperty((GodotObject) this, (NodePath) "self_modulate", (Variant) new Color("D93D3D"), 0.1f).SetTrans(Tween.TransitionType.Cubic);
-    await this.ToSignal((GodotObject) this.GetTree().CreateTimer(0.6f, true, false, false), "timeout");
-    this.GetParent().GetParent().GetChildren(false).Reverse();
-    int index1 = this.tower.height;
-    foreach (Node current in this.GetParent().GetParent().GetChildren(false))
+    tween.TweenProperty(this, "self_modulate", new Color("D93D3D"), 0.1f).SetTrans(Tween.TransitionType.Cubic);
+    tween.TweenProperty(this, "self_modulate", new Color("E8E9EB"), 0.1f).SetTrans(Tween.TransitionType.Cubic);
+    tween.TweenProperty(this, "self_modulate", new Color("D93D3D"), 0.1f).SetTrans(Tween.TransitionType.Cubic);
+    tween.TweenProperty(this, "self_modulate", new Color("E8E9EB"), 0.1f).SetTrans(Tween.TransitionType.Cubic);
+    tween.TweenProperty(this, "self_modulate", new Color("D93D3D"), 0.1f).SetTrans(Tween.TransitionType.Cubic);
+    tween.TweenProperty(this, "self_modulate", new Color("E8E9EB"), 0.1f).SetTrans(Tween.TransitionType.Cubic);
+    tween.TweenProperty(this, "self_modulate", new Color("D93D3D"), 0.1f).SetTrans(Tween.TransitionType.Cubic);
+    await this.ToSignal(this.GetTree().CreateTimer(0.6f), "timeout");
+    this.GetParent().GetParent().GetChildren().Reverse();
+    int rowIndex = this.tower.height;
+    foreach (Node row in this.GetParent().GetParent().GetChildren())
     {
-      foreach (Node node in current.GetChildren(false))
+      foreach (Node node in row.GetChildren())
       {
-        scr_tower_tile scrTowerTile = node as scr_tower_tile;
-        scrTowerTile.disabled = true;
-        if (index1 == this.tower.currentIndex)
+        scr_tower_tile tile = node as scr_tower_tile;
+        tile.disabled = true;
+        if (rowIndex == this.tower.currentIndex)
         {
           this.tower.currentIndex = 1;
-          await this.ToSignal((GodotObject) this.GetTree().CreateTimer(1.5f, true, false, false), "timeout");
+          await this.ToSignal(this.GetTree().CreateTimer(1.5f), "timeout");
           this.tower.EndRandomEvent(0);
           return;
         }
-        if (scrTowerTile.walkable)
-          scrTowerTile.SetColor(new Color("A5CF59"));
+        if (tile.walkable)
+          tile.SetColor(new Color("A5CF59"));
         else
-          scrTowerTile.SetColor(new Color("D93D3D"));
+          tile.SetColor(new Color("D93D3D"));
       }
-      --index1;
-      await this.ToSignal((GodotObject) this.GetTree().CreateTimer(0.05f, true, false, false), "timeout");
+      --rowIndex;
+      await this.ToSignal(this.GetTree().CreateTimer(0.05f), "timeout");
     }
     this.tower.currentIndex = 1;
   }
 
   public override void _Ready()
   {
-    this.MouseEntered += new System.Action(this.Scr_tower_tile_MouseEntered);
-    this.MouseExited += new System.Action(this.Scr_tower_tile_MouseExited);
+    this.MouseEntered += this.Scr_tower_tile_MouseEntered;
+    this.MouseExited += this.Scr_tower_tile_MouseExited;
   }
 
   private void Scr_tower_tile_MouseExited()
@@ -61,8 +61,8 @@ public partial class scr_tower_tile : Panel
     this.mouseInside = false;
     if (this.disabled)
       return;
-    this.CreateTween().TweenProperty((GodotObject) this, (NodePath) "self_modulate", (Variant) (Color) (this.disabled ? new Color("E8E9EB") : new Color("313638")), 0.2f);
-    this.CreateTween().TweenProperty((GodotObject) this, (NodePath) "scale", (Variant) new Vector2(0.9f, 0.9f), 0.1f).SetTrans(Tween.TransitionType.Quad);
+    this.CreateTween().TweenProperty(this, "self_modulate", this.disabled ? new Color("E8E9EB") : new Color("313638"), 0.2f);
+    this.CreateTween().TweenProperty(this, "scale", new Vector2(0.9f, 0.9f), 0.1f).SetTrans(Tween.TransitionType.Quad);
   }
 
   private void Scr_tower_tile_MouseEntered()
@@ -70,8 +70,8 @@ public partial class scr_tower_tile : Panel
     this.mouseInside = true;
     if (this.disabled)
       return;
-    this.CreateTween().TweenProperty((GodotObject) this, (NodePath) "self_modulate", (Variant) new Color("F09D51"), 0.2f);
-    this.CreateTween().TweenProperty((GodotObject) this, (NodePath) "scale", (Variant) new Vector2(1.1f, 1.1f), 0.1f).SetTrans(Tween.TransitionType.Quad);
+    this.CreateTween().TweenProperty(this, "self_modulate", new Color("F09D51"), 0.2f);
+    this.CreateTween().TweenProperty(this, "scale", new Vector2(1.1f, 1.1f), 0.1f).SetTrans(Tween.TransitionType.Quad);
   }
 
   public override void _Input(InputEvent @event)
@@ -81,7 +81,7 @@ public partial class scr_tower_tile : Panel
     this.Pressed();
   }
 
-  public void SetColor(Color color) => this.CreateTween().TweenProperty((GodotObject) this, (NodePath) "self_modulate", (Variant) color, 0.2f);
+  public void SetColor(Color color) => this.CreateTween().TweenProperty(this, "self_modulate", color, 0.2f);
 
   public override void _PhysicsProcess(double delta)
   {
@@ -93,27 +93,27 @@ public partial class scr_tower_tile : Panel
       return;
     if (this.walkable)
     {
-      AnimationPlayer node = this.tower.GetNode<AnimationPlayer>((NodePath) "Area2D/AnimationPlayer");
-      node.SpeedScale = 1f;
+      AnimationPlayer animationPlayer = this.tower.GetNode<AnimationPlayer>("Area2D/AnimationPlayer");
+      animationPlayer.SpeedScale = 1f;
       if (this.tower.height - this.tower.currentIndex == 0)
       {
-        node.Play("InsertCoffeeFull");
-        node.AnimationFinished += animName => this.tower.GetNode<Button>((NodePath) "Button").Visible = true;
+        animationPlayer.Play("InsertCoffeeFull");
+        animationPlayer.AnimationFinished += animName => this.tower.GetNode<Button>("Button").Visible = true;
       }
       else
-        node.Play("InsertCoffee");
+        animationPlayer.Play("InsertCoffee");
       this.SetColor(new Color("f09d51"));
-      foreach (Node current in this.GetParent().GetChildren(false))
+      foreach (Node current in this.GetParent().GetChildren())
         (current as scr_tower_tile).disabled = true;
-      await this.ToSignal((GodotObject) this.GetTree().CreateTimer(0.5f, true, false, false), "timeout");
-      HBoxContainer childOrNull = this.tower.GetNode<VBoxContainer>((NodePath) "PanelContainer/Rows").GetChildOrNull<HBoxContainer>(this.GetParent().GetIndex(false) - 1, false);
+      await this.ToSignal(this.GetTree().CreateTimer(0.5f), "timeout");
+      HBoxContainer nextRow = this.tower.GetNode<VBoxContainer>("PanelContainer/Rows").GetChildOrNull<HBoxContainer>(this.GetParent().GetIndex() - 1);
       if (this.tower.height - this.tower.currentIndex != 0)
       {
-        foreach (Node current in childOrNull.GetChildren(false))
+        foreach (Node current in nextRow.GetChildren())
         {
-          scr_tower_tile scrTowerTile = current as scr_tower_tile;
-          scrTowerTile.disabled = false;
-          scrTowerTile.SetColor(new Color("313638"));
+          scr_tower_tile tile = current as scr_tower_tile;
+          tile.disabled = false;
+          tile.SetColor(new Color("313638"));
         }
       }
       else
@@ -125,14 +125,14 @@ public partial class scr_tower_tile : Panel
     }
     else
     {
-      foreach (Node node in this.GetParent().GetChildren(false))
+      foreach (Node node in this.GetParent().GetChildren())
       {
-        scr_tower_tile current = node as scr_tower_tile;
-        current.disabled = true;
-        if (current.walkable)
-          current.SetColor(new Color("A5CF59"));
+        scr_tower_tile tile = node as scr_tower_tile;
+        tile.disabled = true;
+        if (tile.walkable)
+          tile.SetColor(new Color("A5CF59"));
         else
-          current.SetColor(new Color("D93D3D"));
+          tile.SetColor(new Color("D93D3D"));
       }
       this.Lose();
     }

@@ -9,8 +9,8 @@ public partial class scr_ability_description : Panel
 	private Vector2 initialPosition;
 	public override void _Ready()
 	{
-		var sell = GetNode<Button>("Button");
-		sell.Pressed += () =>
+		var closeButton = GetNode<Button>("Button");
+		closeButton.Pressed += () =>
 		{
 			if (isOut)
 			{

@@ -15,11 +15,11 @@ public partial class scr_ability_drop_target : ScrollContainer
 	public override void _DropData(Vector2 atPosition, Variant data)
 	{
 		fight.GetNode<scr_ability_drag_target>("Background/DragPreview").Visible = false;
-		scr_ability_drag_target nodePath = GetNode<scr_ability_drag_target>(data.AsNodePath());
+		scr_ability_drag_target dragTarget = GetNode<scr_ability_drag_target>(data.AsNodePath());
 		
 		if (dropTargetType == DropTargetType.AbilitiesActive 
-			&& nodePath.DragTargetType == DragTargetType.Abilities
-			&& fight.Player.Turns < nodePath.Ability.TurnCost)
+			&& dragTarget.DragTargetType == DragTargetType.Abilities
+			&& fight.Player.Turns < dragTarget.Ability.TurnCost)
 		{
 			Label turnLabel = fight.GetNode<Label>("Background/PlayerUI/Stats/Turns");
 			
@@ -32,22 +32,22 @@ public partial class scr_ability_drop_target : ScrollContainer
 		else
 		{
 			//Active
-			if (dropTargetType == DropTargetType.AbilitiesActive && nodePath.DragTargetType == DragTargetType.Abilities)
+			if (dropTargetType == DropTargetType.AbilitiesActive && dragTarget.DragTargetType == DragTargetType.Abilities)
 			{
-				fight.Player.Turns -= nodePath.Ability.TurnCost;
-				fight.Player.turnUI.UpdateTurnUIInactive(nodePath.Ability.TurnCost);
-				nodePath.DragTargetType = DragTargetType.AbilitiesActive;
+				fight.Player.Turns -= dragTarget.Ability.TurnCost;
+				fight.Player.turnUI.UpdateTurnUIInactive(dragTarget.Ability.TurnCost);
+				dragTarget.DragTargetType = DragTargetType.AbilitiesActive;
 			}
 			//Inactive
-			else if (dropTargetType == DropTargetType.Abilities && nodePath.DragTargetType == DragTargetType.AbilitiesActive)
+			else if (dropTargetType == DropTargetType.Abilities && dragTarget.DragTargetType == DragTargetType.AbilitiesActive)
 			{
-				fight.Player.Turns += nodePath.Ability.TurnCost;
-				fight.Player.turnUI.UpdateTurnUIActive(nodePath.Ability.TurnCost);
-				nodePath.DragTargetType = DragTargetType.Abilities;
+				fight.Player.Turns += dragTarget.Ability.TurnCost;
+				fight.Player.turnUI.UpdateTurnUIActive(dragTarget.Ability.TurnCost);
+				dragTarget.DragTargetType = DragTargetType.Abilities;
 			}
 			
-			nodePath.GetParent().RemoveChild(nodePath);
-			GetChild(0).AddChild(nodePath);
+			dragTarget.GetParent().RemoveChild(dragTarget);
+			GetChild(0).AddChild(dragTarget);
 			
 			fight.UpdateUIValues();
 		}

@@ -44,12 +44,12 @@ public partial class scr_ability_drop_target_panel : Panel
 	public override void _DropData(Vector2 atPosition, Variant data)
 	{
 		fight.GetNode<scr_ability_drag_target>("Background/DragPreview").Visible = false;
-		scr_ability_drag_target nodePath = GetNode<scr_ability_drag_target>(data.AsNodePath());
+		scr_ability_drag_target dragTarget = GetNode<scr_ability_drag_target>(data.AsNodePath());
 		
 		if (dropTargetType == DropTargetType.AbilitiesActive
-			&& nodePath.DragTargetType == DragTargetType.Abilities)
+			&& dragTarget.DragTargetType == DragTargetType.Abilities)
 		{
-			if (fight.Player.Turns < nodePath.Ability.TurnCost)
+			if (fight.Player.Turns < dragTarget.Ability.TurnCost)
 			{
 				Label turnLabel = fight.GetNode<Label>("Background/PlayerUI/Stats/Turns");
 			
@@ -72,19 +72,19 @@ public partial class scr_ability_drop_target_panel : Panel
 				return;
 			}
 			
-			fight.Player.Turns -= nodePath.Ability.TurnCost;
-			fight.Player.turnUI.UpdateTurnUIInactive(nodePath.Ability.TurnCost);
-			nodePath.DragTargetType = DragTargetType.AbilitiesActive;
-			nodePath.Position = new Vector2(0, 0);
-			nodePath.Size = Size;
+			fight.Player.Turns -= dragTarget.Ability.TurnCost;
+			fight.Player.turnUI.UpdateTurnUIInactive(dragTarget.Ability.TurnCost);
+			dragTarget.DragTargetType = DragTargetType.AbilitiesActive;
+			dragTarget.Position = new Vector2(0, 0);
+			dragTarget.Size = Size;
 		}
-		else if (dropTargetType == DropTargetType.Abilities && nodePath.DragTargetType == DragTargetType.AbilitiesActive)
+		else if (dropTargetType == DropTargetType.Abilities && dragTarget.DragTargetType == DragTargetType.AbilitiesActive)
 		{
-			fight.Player.Turns += nodePath.Ability.TurnCost;
-			fight.Player.turnUI.UpdateTurnUIActive(nodePath.Ability.TurnCost);
-			nodePath.DragTargetType = DragTargetType.Abilities;
+			fight.Player.Turns += dragTarget.Ability.TurnCost;
+			fight.Player.turnUI.UpdateTurnUIActive(dragTarget.Ability.TurnCost);
+			dragTarget.DragTargetType = DragTargetType.Abilities;
 		}
-		else if (dropTargetType == DropTargetType.AbilitiesActive && nodePath.DragTargetType == DragTargetType.AbilitiesActive)
+		else if (dropTargetType == DropTargetType.AbilitiesActive && dragTarget.DragTargetType == DragTargetType.AbilitiesActive)
 		{
 			if (GetChildCount() >= 1)
 			{
@@ -97,12 +97,12 @@ public partial class scr_ability_drop_target_panel : Panel
 				return;
 			}
 			
-			nodePath.Position = new Vector2(0, 0);
-			nodePath.Size = Size;
+			dragTarget.Position = new Vector2(0, 0);
+			dragTarget.Size = Size;
 		}
 		
-		nodePath.GetParent().RemoveChild(nodePath);
-		AddChild(nodePath);
+		dragTarget.GetParent().RemoveChild(dragTarget);
+		AddChild(dragTarget);
 		
 		fight.UpdateUIValues();
 	}

@@ -37,11 +37,11 @@ public partial class scr_next_phase_slider : Panel
 		defaultSize = Size;
 
 		// Stretch the second trail panel to the slider end
-		var trailNodeNode = fight.GetNode<Panel>("Background/NextPhase/Panel2");
+		var secondTrailNode = fight.GetNode<Panel>("Background/NextPhase/Panel2");
 
-		CreateTween().TweenProperty(trailNodeNode, "size", new Vector2(trailNodeNode.Size.X, endPosition + Size.Y), 0.1).SetTrans(Tween.TransitionType.Cubic);
+		CreateTween().TweenProperty(secondTrailNode, "size", new Vector2(secondTrailNode.Size.X, endPosition + Size.Y), 0.1).SetTrans(Tween.TransitionType.Cubic);
 
-		trailNodeNode.Visible = true;
+		secondTrailNode.Visible = true;
 	}
 
 	public override void _Process(double delta)

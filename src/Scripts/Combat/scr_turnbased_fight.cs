@@ -135,8 +135,8 @@ public partial class scr_turnbased_fight : Node2D
         GetNode<scr_combat_animation>("Background/VBoxContainer/PlayerAttack/Panel/PlayerSprite").PlayAnimation("idle");
         GetNode<scr_combat_animation>("Background/VBoxContainer/EnemyAttack/Panel/PlayerSprite").PlayAnimation("idle");
 
-        Label enemyFinished = GetNode<Label>("Background/VBoxContainer/PlayerAttack/Panel/FinishedLabel");
-        Label playerFinished = GetNode<Label>("Background/VBoxContainer/EnemyAttack/Panel/FinishedLabel");
+        Label playerFinished = GetNode<Label>("Background/VBoxContainer/PlayerAttack/Panel/FinishedLabel");
+        Label enemyFinished = GetNode<Label>("Background/VBoxContainer/EnemyAttack/Panel/FinishedLabel");
         enemyFinished.Visible = false;
         playerFinished.Visible = false;
 
@@ -238,8 +238,8 @@ public partial class scr_turnbased_fight : Node2D
                     // If enemy health is 0 or lower the enemy is killed and fight is finished or the game is won when it is the final boss
                     if (enemy.Health <= 0 && !enemy.Name.Equals("BossEnemy"))
                     {
-                        scr_level level1 = GetNode<scr_level>("../SceLevel");
-                        level1.RemoveEnemy(enemy);
+                        scr_level level = GetNode<scr_level>("../SceLevel");
+                        level.RemoveEnemy(enemy);
                         player.FightActive = false;
 
                         // Disabling turnbased fight camera and enabling overworld camera
@@ -491,10 +491,10 @@ public partial class scr_turnbased_fight : Node2D
         Tween tween = CreateTween();
         tween.TweenProperty(phases, "global_position", phases.GlobalPosition + positionDifference, .5f).SetTrans(Tween.TransitionType.Expo);
         phaseIndex = 0;
-        Label enemyFinished1 = GetNode<Label>("Background/VBoxContainer/PlayerAttack/Panel/FinishedLabel");
-        Label playerFinished1 = GetNode<Label>("Background/VBoxContainer/EnemyAttack/Panel/FinishedLabel");
-        enemyFinished1.Visible = false;
-        playerFinished1.Visible = false;
+        Label playerFinished = GetNode<Label>("Background/VBoxContainer/PlayerAttack/Panel/FinishedLabel");
+        Label enemyFinished = GetNode<Label>("Background/VBoxContainer/EnemyAttack/Panel/FinishedLabel");
+        enemyFinished.Visible = false;
+        playerFinished.Visible = false;
         phaseSlider.Visible = true;
         StartPlayerTurn();
     }
@@ -505,12 +505,12 @@ public partial class scr_turnbased_fight : Node2D
         phaseIndex += 1;
         Vector2 futurePhasePosition = phases.GetChild<Control>(phaseIndex).GlobalPosition;
         Panel panelPlayerAbilitiesAttack = GetNode<Panel>("Background/VBoxContainer/ChooseAttackAbilities/Panel2");
-        Panel panelEnemyAbilities = GetNode<Panel>("Background/VBoxContainer/ChooseDefenseAbilities/Panel2");
+        Panel panelPlayerAbilitiesDefense = GetNode<Panel>("Background/VBoxContainer/ChooseDefenseAbilities/Panel2");
 
         Tween tween = CreateTween();
         tween.TweenProperty(panelPlayerAbilitiesAttack, "modulate", new Color(1, 1, 1, 0), .3f).SetTrans(Tween.TransitionType.Linear);
         tween = CreateTween();
-        tween.TweenProperty(panelEnemyAbilities, "modulate", new Color(1, 1, 1, 0), .3f).SetTrans(Tween.TransitionType.Linear);
+        tween.TweenProperty(panelPlayerAbilitiesDefense, "modulate", new Color(1, 1, 1, 0), .3f).SetTrans(Tween.TransitionType.Linear);
 
         if (phaseIndex == 1)
         {
@@ -518,7 +518,7 @@ public partial class scr_turnbased_fight : Node2D
         }
         if (phaseIndex == 2)
         {
-            tween.TweenProperty(panelEnemyAbilities, "modulate", new Color(1, 1, 1, 1), .3f).SetTrans(Tween.TransitionType.Linear);
+            tween.TweenProperty(panelPlayerAbilitiesDefense, "modulate", new Color(1, 1, 1, 1), .3f).SetTrans(Tween.TransitionType.Linear);
         }
 
         Vector2 positionDifference = (futurePhasePosition - currentPhasePosition).Abs();

@@ -50,10 +50,10 @@ public partial class scr_inventory : Resource
 			}
 		}
 
-		var emptyOrStackableSlot = Slots.FirstOrDefault(slot => slot != null && slot.Item == inventoryItem);
-		if (emptyOrStackableSlot != null)
+		var stackableSlot = Slots.FirstOrDefault(slot => slot != null && slot.Item == inventoryItem);
+		if (stackableSlot != null)
 		{
-			emptyOrStackableSlot.ItemAmount++;
+			stackableSlot.ItemAmount++;
 		}
 		else
 		{
@@ -65,7 +65,7 @@ public partial class scr_inventory : Resource
 			Slots[freeSlot] = new scr_inventory_slot { Item = inventoryItem, ItemAmount = 1 };
 		}
 
-		if (emptyOrStackableSlot == null)
+		if (stackableSlot == null)
 		{
 			switch (inventoryItem.Category)
 			{

@@ -231,10 +231,10 @@ public partial class scr_slot_machine : Control
 		CreateTween().TweenProperty(freeGamesPanel, "modulate", new Color(1,1,1), 0.7f).SetTrans(Tween.TransitionType.Expo).SetEase(Tween.EaseType.In);
 		
 		PanelContainer slotPanel = this.GetNode<PanelContainer>("Panel");
-		Tween slotPanelPanel = CreateTween();
+		Tween slotPanelTween = CreateTween();
 		
-		slotPanelPanel.TweenProperty(slotPanel, "modulate", new Color(1, 1, 1, 0), 1).SetTrans(Tween.TransitionType.Expo).SetEase(Tween.EaseType.Out);
-		slotPanelPanel.TweenCallback(Callable.From(() => {
+		slotPanelTween.TweenProperty(slotPanel, "modulate", new Color(1, 1, 1, 0), 1).SetTrans(Tween.TransitionType.Expo).SetEase(Tween.EaseType.Out);
+		slotPanelTween.TweenCallback(Callable.From(() => {
 			slotPanel.Visible = false;
         }));
 	}
@@ -421,9 +421,9 @@ public partial class scr_slot_machine : Control
 					mult += symbol.MultiplierList[symbolsInRow.Count - symbol.winRowCount];
 					foreach (scr_symbol s in symbolsInRow)
 					{
-						Tween windTween = CreateTween();
-						windTween.TweenProperty(s.symbolTexture, "modulate", new Color(1, 1, 1), 0.2f).SetTrans(Tween.TransitionType.Cubic);
-						windTween.TweenCallback(Callable.From(() => {
+						Tween winTween = CreateTween();
+						winTween.TweenProperty(s.symbolTexture, "modulate", new Color(1, 1, 1), 0.2f).SetTrans(Tween.TransitionType.Cubic);
+						winTween.TweenCallback(Callable.From(() => {
 							s.PlayAnimation();
 						}));
 					}
@@ -529,11 +529,11 @@ public partial class scr_slot_machine : Control
 	
 	private void PlaySpinButtonSound()
 	{
-		AudioStreamPlayer spin = (AudioStreamPlayer)GetNode("spinButton");
-		AudioStreamPlayer spinButton = (AudioStreamPlayer)GetNode("slotmachineButtonPressed");
+		AudioStreamPlayer spinButton = (AudioStreamPlayer)GetNode("spinButton");
+		AudioStreamPlayer buttonPressed = (AudioStreamPlayer)GetNode("slotmachineButtonPressed");
 		
-		spin.Play();
 		spinButton.Play();
+		buttonPressed.Play();
 		
 		
 	}

@@ -22,8 +22,8 @@ public partial class scr_level : Node2D
         GD.Print(levelNode.Name);
         AddChild(levelNode);
 
-        RegEx findEenemySpawnPoint = new RegEx();
-        findEenemySpawnPoint.Compile("(?i)EnemySpawn");
+        RegEx findEnemySpawnPoint = new RegEx();
+        findEnemySpawnPoint.Compile("(?i)EnemySpawn");
 
         scr_globals.changeScene = false;      
         
@@ -35,7 +35,7 @@ public partial class scr_level : Node2D
                 player.GlobalPosition = (node as Node2D).GlobalPosition;
                 player.DestinationReached += endPlayerTurn;
                 levelNode.AddChild(player);
-            } else if (findEenemySpawnPoint.Search(node.Name) != null && scr_globals.enemyScene != null) {
+            } else if (findEnemySpawnPoint.Search(node.Name) != null && scr_globals.enemyScene != null) {
                 scr_enemy enemy = scr_globals.enemyScene.Instantiate() as scr_enemy;
                 enemy.GlobalPosition = (node as Node2D).GlobalPosition;
                 enemy.DestinationReached += nextTurn;

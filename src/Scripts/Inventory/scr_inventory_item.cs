@@ -16,8 +16,7 @@ public partial class scr_inventory_item : Resource
     get => _price;
     set 
     {
-        var newValue = Mathf.Clamp(value, 0, int.MaxValue);
-        _price = newValue;
+        _price = Mathf.Clamp(value, 0, int.MaxValue);
     }
 }
 

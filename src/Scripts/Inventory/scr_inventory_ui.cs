@@ -48,7 +48,7 @@ public partial class scr_inventory_ui : Panel
             {
                 slot = Inventory.Slots[s];
         
-                ((scr_inventory_ui_slot) Slots[s]).Connect("pressed", Callable.From(() => OnSlotClicked(slot)));
+                Slots[s].Connect("pressed", Callable.From(() => OnSlotClicked(slot)));
             }
         }
     }

@@ -112,7 +112,7 @@ public partial class scr_reel : Panel
 				scr_symbol newSymbol;
 				while (true)
 				{
-					newSymbol = (scr_symbol)slotMachine.GetRandomSymbol();
+					newSymbol = slotMachine.GetRandomSymbol();
 					if (newSymbol.maxReelOccurance == 0) break;
 					int count = 0;
 

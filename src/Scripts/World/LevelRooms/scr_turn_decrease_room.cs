@@ -7,7 +7,7 @@ public partial class scr_turn_decrease_room : Node2D
 		if (body.IsInGroup("Player"))
 		{
 			scr_player_overworld playerScript = body as scr_player_overworld;
-			(body as scr_player_overworld).Turns--;
+			playerScript.Turns--;
 			playerScript.turnUI.UpdateTurnUIInactive();
 		}
 	}

@@ -30,13 +30,6 @@ namespace Godot
 	[AttributeUsage(AttributeTargets.Class)]
 	public class GlobalClassAttribute : Attribute { }
 
-	[AttributeUsage(AttributeTargets.Class)]
-	public class ScriptPathAttribute : Attribute
-	{
-		public ScriptPathAttribute(string path) { Path = path; }
-		public string Path { get; }
-	}
-
 	public sealed class StringName : IEquatable<StringName>
 	{
 		private readonly string value;

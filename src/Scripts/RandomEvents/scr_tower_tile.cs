@@ -2,8 +2,6 @@ using Godot;
 using System;
 using System.Linq;
 
-#nullable disable
-[ScriptPath("res://Scripts/RandomEvents/scr_tower_tile.cs")]
 public partial class scr_tower_tile : Panel
 {
   public bool walkable;

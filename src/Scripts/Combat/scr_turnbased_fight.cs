@@ -123,10 +123,10 @@ public partial class scr_turnbased_fight : Node2D
         playerInstancePosition.AddChild(enemySprite);
         enemySprite.PlayAnimation("idle");
 
-        scr_combat_animation playerSprite = enemySprite.Duplicate(15) as scr_combat_animation;
-        playerSprite.RemoveFromGroup("Enemy");
-        enemyInstancePosition.AddChild(playerSprite);
-        playerSprite.PlayAnimation("idle");
+        scr_combat_animation enemyAttackSprite = enemySprite.Duplicate(15) as scr_combat_animation;
+        enemyAttackSprite.RemoveFromGroup("Enemy");
+        enemyInstancePosition.AddChild(enemyAttackSprite);
+        enemyAttackSprite.PlayAnimation("idle");
 
         // Making the turnbased fight camera2d the current camera
         scr_globals.currentCamera = GetNode<Camera2D>("Camera2D");

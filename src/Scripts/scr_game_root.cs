@@ -16,16 +16,12 @@ public partial class scr_game_root : Node
 		if (scr_globals.gameOver)
 		{
 			scr_globals.gameOver = false;
-			GetNodeOrNull("SceLevel")?.QueueFree();
-			ShowScreen(scr_globals.gameOverSceneInstance);
-			NewPlayer();
+			EndRun(scr_globals.gameOverSceneInstance);
 		}
 		else if (scr_globals.gameWon)
 		{
 			scr_globals.gameWon = false;
-			GetNodeOrNull("SceLevel")?.QueueFree();
-			ShowScreen(scr_globals.gameWonSceneInstance);
-			NewPlayer();
+			EndRun(scr_globals.gameWonSceneInstance);
 		}
 	}
 
@@ -60,6 +56,14 @@ public partial class scr_game_root : Node
 			RemoveChild(child);
 		}
 		AddChild(screen);
+	}
+
+	// A run ends: its level goes, the screen shows, the next run gets a new player
+	private void EndRun(Node screen)
+	{
+		GetNodeOrNull("SceLevel")?.QueueFree();
+		ShowScreen(screen);
+		NewPlayer();
 	}
 
 	private void NewPlayer()
